@@ -125,7 +125,7 @@ namespace PeltaRel
             // The output goes next to the input with the extension replaced, so "C:\rec\a.wav"
             // gives "C:\rec\a.mp3". An existing file of that name is replaced, because convert
             // opens it with FileMode.Create.
-            string outputmp3file = Path.GetDirectoryName(inputpcm16file)+"\\"+Path.GetFileNameWithoutExtension(inputpcm16file) + ".mp3";
+            string outputmp3file = Path.Combine(Path.GetDirectoryName(inputpcm16file), Path.GetFileNameWithoutExtension(inputpcm16file) + ".mp3");
 
             // An empty string means failure, and the reason is in error.
             if (this.ConvertToMp3(inputpcm16file, outputmp3file, out error))
@@ -196,6 +196,13 @@ namespace PeltaRel
 
                     try
                     {
+                        if (this.MP3CovertionStart != null)
+                        {
+                            MP3StartEventType st = new MP3StartEventType();
+                            st.inputpcm16 = pcm16input;
+                            st.outputmp3 = outfile;
+                            this.MP3CovertionStart(this, st);
+                        }
                         byte[] buff = new byte[outStream.OptimalBufferSize];
                         int nread = 0;
                         int total = 0;
@@ -211,6 +218,13 @@ namespace PeltaRel
                                 outStream.Write(buff, 0, nread);
 
                                 total += nread;
+                                if (this.MP3CovertionProgress != null)
+                                {
+                                    MP3ProgressEventType pr = new MP3ProgressEventType();
+                                    pr.inputpcm16 = pcm16input;
+                                    pr.progress = (ushort)(100L * total / nTotal);
+                                    this.MP3CovertionProgress(this, pr);
+                                }
                             }
                         }
                         finally

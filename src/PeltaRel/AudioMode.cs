@@ -1,0 +1,9 @@
+namespace PeltaRel
+{
+    public enum AudioMode
+    {
+        DependOnTheInputFile,
+        Mono,
+        Stereo
+    }
+}

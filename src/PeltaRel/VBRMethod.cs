@@ -1,0 +1,12 @@
+namespace PeltaRel
+{
+    public enum VBRMethod
+    {
+        NONE,
+        DEFAULT,
+        OLD,
+        NEW,
+        MTRH,
+        ABR
+    }
+}
