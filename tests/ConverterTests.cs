@@ -17,7 +17,7 @@ public class ConverterTests
     /// <summary>
     /// Writes 2 seconds of a 440 Hz tone, 16-bit at 8000 Hz, with the project's WaveWriter.
     /// </summary>
-    internal static byte[] MakeWav(string path, bool stereo)
+    private static byte[] MakeWav(string path, bool stereo)
     {
         int channels = stereo ? 2 : 1;
         byte[] data = new byte[2 * 8000 * 2 * channels];
@@ -114,8 +114,8 @@ public class ConverterTests
     [Fact]
     public void SkipsOtherChunksAndReadsOnlyTheData()
     {
-        string plain = Wav("p.wav");
-        byte[] wav = File.ReadAllBytes(plain);
+        string plain = Path.Combine(dir, "p.wav");
+        byte[] wav = MakeWav(plain, false);
         // A LIST chunk of odd size, with its pad byte, before the data, and a chunk after it.
         byte[] list = { (byte)'L', (byte)'I', (byte)'S', (byte)'T', 5, 0, 0, 0, (byte)'I', (byte)'N', (byte)'F', (byte)'O', (byte)'x', 0 };
         byte[] after = { (byte)'j', (byte)'u', (byte)'n', (byte)'k', 4, 0, 0, 0, 0x7F, 0x7F, 0x7F, 0x7F };
