@@ -12,6 +12,7 @@ using (Container container = new Container())
 
     converter.MP3CovertionStart += (sender, e) => Console.WriteLine("Start: " + ((MP3StartEventType)e).outputmp3);
     converter.MP3CovertionProgress += (sender, e) => Console.WriteLine("Progress: " + ((MP3ProgressEventType)e).progress + "%");
+    converter.MP3ConvertionEnd += (sender, e) => Console.WriteLine("End: " + ((MP3EndEventType)e).bsucess);
     string mp3 = converter.ConvertToMp3(args[0], out error);
     Console.WriteLine(mp3 != "" ? "MP3: " + mp3 : "Error: " + error);
 

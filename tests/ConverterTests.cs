@@ -150,19 +150,25 @@ public class ConverterTests
     }
 
     [Fact]
-    public void TellsThatAConversionStartedAndHowFarItIs()
+    public void TellsThatAConversionStartedHowFarItIsAndHowItEnded()
     {
         NorvivexMP3Converter converter = new NorvivexMP3Converter();
         List<string> started = new List<string>();
         List<int> progress = new List<int>();
+        List<MP3EndEventType> ended = new List<MP3EndEventType>();
         converter.MP3CovertionStart += (sender, e) => started.Add(((MP3StartEventType)e).outputmp3);
         converter.MP3CovertionProgress += (sender, e) => progress.Add(((MP3ProgressEventType)e).progress);
+        converter.MP3ConvertionEnd += (sender, e) => ended.Add((MP3EndEventType)e);
         string error;
         string mp3 = converter.ConvertToMp3(Wav("e.wav"), out error);
         Assert.Equal(new[] { mp3 }, started);
         Assert.True(progress.Count > 1);
         Assert.Equal(progress, progress.OrderBy(p => p));
         Assert.Equal(100, progress[progress.Count - 1]);
+        converter.ConvertToMp3(Path.Combine(dir, "missing.wav"), out error);
+        Assert.Equal(new[] { true, false }, ended.Select(e => e.bsucess));
+        Assert.Equal(new[] { mp3, Path.Combine(dir, "missing.mp3") }, ended.Select(e => e.outputmp3));
+        Assert.Equal(error, ended[1].error);
     }
 
     [Fact]

@@ -37,6 +37,16 @@ public class HelperTests
     }
 
     [Fact]
+    public void WaveWriterThrowsWhenTheFileCannotBeOpened()
+    {
+        WaveWriter writer = new WaveWriter();
+        writer.SetFormatToPCMMono128();
+        BinaryWriter bw;
+        string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "missing", "w.wav");
+        Assert.Throws<DirectoryNotFoundException>(() => writer.Write(new byte[2], path, 2, 2, out bw));
+    }
+
+    [Fact]
     public void ALawEncoderEncodesLittleEndian16BitPcm()
     {
         // 0, -1, 256, 1000, 32767 and -32768, then an odd byte that is left out.

@@ -101,9 +101,9 @@ namespace DorvoRix
             int rest;
             byte[] full = null;
 
-            // dataSize adds the remainder of Totallength divided by bytesPerSample. For example,
-            // 10 and 4 give 12.
-            rest = Totallength % wDesc.fmt.bytesPerSample;
+            // dataSize pads Totallength up to a multiple of bytesPerSample. For example, 10 and 4
+            // give 12.
+            rest = (wDesc.fmt.bytesPerSample - Totallength % wDesc.fmt.bytesPerSample) % wDesc.fmt.bytesPerSample;
             if (rest > 0)
                 full = new byte[rest];
             wDesc.sound.dataSize = Totallength+rest;
@@ -124,7 +124,7 @@ namespace DorvoRix
             catch
             {
                 Console.WriteLine("Ouch!");
-                return;
+                throw;
             }
 
             //header

@@ -85,7 +85,7 @@ namespace PeltaRel
             // The finally closes the stream on every path, including the early returns inside the
             // try.
             WaveStream inStream = null;
-            bool bflag=true;
+            bool bflag=false;
             sError = "";
             try
             {
@@ -148,11 +148,17 @@ namespace PeltaRel
             {
 
                 // convert catches its own exceptions and reports them through error and a false
-                // result. Only exceptions that escape it reach the catch below, and only that path
-                // raises MP3ConvertionEnd.
-                if (!this.convert(inputpcm16file, outputmp3file, out error))
-                    return false;
-                return true;
+                // result. MP3ConvertionEnd tells of that result, and the catch below of exceptions
+                // that escape it.
+                bool bsucess = this.convert(inputpcm16file, outputmp3file, out error);
+                MP3EndEventType en = new MP3EndEventType();
+                en.inputpcm16 = inputpcm16file;
+                en.outputmp3 = outputmp3file;
+                en.error = error;
+                en.bsucess = bsucess;
+                if (this.MP3ConvertionEnd != null)
+                    this.MP3ConvertionEnd(this, en);
+                return bsucess;
             }
                
             catch (Exception  e)
@@ -192,7 +198,17 @@ namespace PeltaRel
                 try
                 {
                     // FileMode.Create truncates an existing output file.
-                    Mp3Writer outStream = new Mp3Writer(new System.IO.FileStream(outfile, System.IO.FileMode.Create), m_WaveFormat, m_MP3Config);
+                    System.IO.FileStream outFile = new System.IO.FileStream(outfile, System.IO.FileMode.Create);
+                    Mp3Writer outStream;
+                    try
+                    {
+                        outStream = new Mp3Writer(outFile, m_WaveFormat, m_MP3Config);
+                    }
+                    catch
+                    {
+                        outFile.Close();
+                        throw;
+                    }
 
                     try
                     {
@@ -263,6 +279,8 @@ namespace PeltaRel
             }
             catch (Exception e)
             {
+                if (inStream != null)
+                    inStream.Close();
                 error = e.Message;
                 return false;
             }
