@@ -99,13 +99,10 @@ namespace DorvoRix
         public void Write(byte[] bt, string destFile, int Totallength, int ntemplength, out BinaryWriter bwr)
         {
             int rest;
-            byte[] full = null;
 
             // dataSize pads Totallength up to a multiple of bytesPerSample. For example, 10 and 4
             // give 12.
             rest = (wDesc.fmt.bytesPerSample - Totallength % wDesc.fmt.bytesPerSample) % wDesc.fmt.bytesPerSample;
-            if (rest > 0)
-                full = new byte[rest];
             wDesc.sound.dataSize = Totallength+rest;
             // With four-character tags and formatSize 16 this is 36 + dataSize, the file length
             // minus the 8-byte RIFF id and size.
