@@ -223,28 +223,21 @@ namespace PeltaRel
                         int nread = 0;
                         int total = 0;
 
-                        try
+                        // A read of 0 ends the loop, and each chunk is written with its real
+                        // length nread, so a short last buffer writes no stale bytes.
+                        while ((nread = inStream.Read(buff, 0, buff.Length)) > 0)
                         {
+                            // 写mp3文件
+                            outStream.Write(buff, 0, nread);
 
-                            // A read of 0 ends the loop, and each chunk is written with its real
-                            // length nread, so a short last buffer writes no stale bytes.
-                            while ((nread = inStream.Read(buff, 0, buff.Length)) > 0)
+                            total += nread;
+                            if (this.MP3CovertionProgress != null)
                             {
-                                // 写mp3文件
-                                outStream.Write(buff, 0, nread);
-
-                                total += nread;
-                                if (this.MP3CovertionProgress != null)
-                                {
-                                    MP3ProgressEventType pr = new MP3ProgressEventType();
-                                    pr.inputpcm16 = pcm16input;
-                                    pr.progress = (ushort)(100L * total / nTotal);
-                                    this.MP3CovertionProgress(this, pr);
-                                }
+                                MP3ProgressEventType pr = new MP3ProgressEventType();
+                                pr.inputpcm16 = pcm16input;
+                                pr.progress = (ushort)(100L * total / nTotal);
+                                this.MP3CovertionProgress(this, pr);
                             }
-                        }
-                        finally
-                        {
                         }
                     }
                     catch (Exception e)
